@@ -67,7 +67,7 @@ public class GameTests : IDisposable
         {
             FieldManager.ResetPlayerPrefsPos(0);
             Start(("level", 8), ("playerDied", 0));
-            Assert.NotEqual(2, Shown(GameHost.field.archChildren1));
+            Assert.InRange(Shown(GameHost.field.archChildren1), 0, 1);
         }
         Start(("level", 12));
         Assert.NotEqual(-1, Shown(GameHost.field.outerObsChildren));
@@ -255,16 +255,27 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void FrameCapFpsOverlayFadeAndGizmo()
+    public void FramesAreCappedAndTheFpsOverlayShows()
     {
         Start();
-        string screen = Play("wait 0.5");
-        Assert.Contains("fade: shown", screen);
-        Assert.Contains("gizmos: wire sphere RGBA(0.00, 1.00, 0.00, 1.00) radius 2.5 at (0.00, 1.00, 0.00)", screen);
-        screen = Play("wait 1.5");
+        string screen = Play("wait 2");
         Assert.Equal(60, Application.targetFrameRate);
         Assert.Contains("FPS: 16.7 ms (60 fps)", screen);
-        Assert.Contains("fade: hidden", screen);
+    }
+
+    [Fact]
+    public void FadeImageHidesWhenItsAnimationEnds()
+    {
+        Start();
+        Assert.Contains("fade: shown", Play("wait 0.5"));
+        Assert.Contains("fade: hidden", Play("wait 1"));
+    }
+
+    [Fact]
+    public void ShootPointGizmoDrawsAGreenWireSphere()
+    {
+        Start();
+        Assert.Contains("gizmos: wire sphere RGBA(0.00, 1.00, 0.00, 1.00) radius 2.5 at (0.00, 1.00, 0.00)", Play("wait 0.1"));
     }
 
     [Fact]
