@@ -21,7 +21,7 @@ public static class GameHost
     /// Balls fly along +z from the shoot point to the tower, which stands here.
     /// </summary>
     public const float TowerZ = 20f;
-    public const string Help = "commands: hold S | wait S | obstacle | hint | retry | next | menu | reset | ad | play";
+    public const string Help = "commands: hold S | wait S | obstacle | hint | retry | next | menu | reset | ad | close | play";
 
     public static FieldManager field;
     public static BlocksManager blocks;
@@ -237,6 +237,7 @@ public static class GameHost
             case "menu" when inGame: Press(field.LoadMainMenu); break;
             case "reset" when inGame: Press(field.SetLevelToOne); break;
             case "ad" when inGame: Press(ads.ShowInterstitial); break;
+            case "close" when inGame: Press(InterstitialAd.last.Close); break;
             case "play": Press(() => SceneManager.LoadScene("Game")); break;
             default: return Help;
         }
@@ -269,7 +270,7 @@ public static class GameHost
             screen.Append($"\nobstacles: {string.Join(" ", obstacles)} | arch speed {field.archObsRotator.GetComponent<Animator>().speed:0.00}, outer {field.outerObsRotator.GetComponent<Animator>().speed:0.00}");
             screen.Append($"\npower bar: {loadingBar.myLoadingBar.fillAmount:0.00}, star {Shown(loadingBar.starImage.gameObject)}, animation {(loadingBar.myLoadingBar.GetComponent<Animator>().enabled ? "on" : "off")}");
             screen.Append($"\nshoot image: {Shown(player.gameObject)} | game over: {Shown(field.archChildren1[0].GetComponent<Obstacle>().gameOverImage)} | win: {Shown(winGame.winScreen)}");
-            screen.Append($"\nads: banner {BannerView.last.position} loaded {BannerView.last.loaded} | interstitial loaded {interstitial.loaded}, shown {interstitial.shown}, destroyed {interstitial.destroyed}");
+            screen.Append($"\nads: banner {BannerView.last.position} loaded {BannerView.last.loaded} | interstitial loaded {interstitial.loaded}, showing {interstitial.showing}, shown {interstitial.shown}, destroyed {interstitial.destroyed}");
             screen.Append($"\nFPS: {GUI.label} | gizmos: {string.Join("; ", Gizmos.drawn)}");
             screen.Append($"\ncamera offset: {cameraShaker.transform.localPosition}");
             screen.Append($"\nballs in flight: {string.Join(" ", Balls().Select(b => b.tag + "(" + b.GetComponent<BallSkin>().balls.Single(s => s.activeSelf).name + ")"))}");

@@ -37,8 +37,8 @@ public class AdsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the interstitial only if it has finished loading, then destroys it, so a second call
-    /// finds a destroyed ad.
+    /// Shows the interstitial only if it has finished loading, then destroys it once it is closed, so a
+    /// later call finds a destroyed ad.
     /// </summary>
     public void ShowInterstitial()
     {
@@ -51,7 +51,7 @@ public class AdsManager : MonoBehaviour
 
         if (destroy)
         {
-            interstitial.Destroy();
+            interstitial.OnAdClosed += (sender, args) => interstitial.Destroy();
         }
     }
 }

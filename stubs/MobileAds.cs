@@ -1,5 +1,8 @@
 // Stand-in for the Google Mobile Ads plug-in (not the plug-in): there is no ad service or network here, so
-// ads load at once and showing one only counts it. The host shows the latest banner and interstitial.
+// ads load at once, a shown interstitial stays on screen until the user closes it, and destroying one takes it
+// off the screen. The host shows the latest banner and interstitial.
+using System;
+
 namespace GoogleMobileAds.Api;
 
 public static class MobileAds
@@ -41,18 +44,37 @@ public class BannerView
 public class InterstitialAd
 {
     public static InterstitialAd last;
-    public bool loaded, destroyed;
+    public bool loaded, showing, destroyed;
     public int shown;
+    public event EventHandler<EventArgs> OnAdClosed;
 
     public InterstitialAd(string adUnitId) => last = this;
 
     public void LoadAd(AdRequest request) => loaded = !destroyed;
     public bool IsLoaded() => loaded;
-    public void Show() => shown += loaded ? 1 : 0;
+
+    public void Show()
+    {
+        if (loaded && !showing)
+        {
+            shown++;
+            showing = true;
+        }
+    }
+
+    /// <summary>The user closes the ad on screen.</summary>
+    public void Close()
+    {
+        if (showing)
+        {
+            showing = false;
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
 
     public void Destroy()
     {
         destroyed = true;
-        loaded = false;
+        loaded = showing = false;
     }
 }

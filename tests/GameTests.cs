@@ -242,9 +242,10 @@ public class GameTests : IDisposable
     public void AdsLoadAtStartAndTheInterstitialShowsOnce()
     {
         Start();
-        Assert.Contains("ads: banner Bottom loaded True | interstitial loaded True, shown 0", GameHost.Show());
-        Play("ad");
-        Assert.Contains("interstitial loaded False, shown 1, destroyed True", Play("ad"));
+        Assert.Contains("ads: banner Bottom loaded True | interstitial loaded True, showing False, shown 0", GameHost.Show());
+        Assert.Contains("interstitial loaded True, showing True, shown 1, destroyed False", Play("ad"));
+        Play("close");
+        Assert.Contains("interstitial loaded False, showing False, shown 1, destroyed True", Play("ad"));
     }
 
     [Fact]
