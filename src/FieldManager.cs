@@ -57,10 +57,10 @@ public class FieldManager : MonoBehaviour
         fadeSceneImage.GetComponent<Image>().enabled = true;
         archObsAnim = archObsRotator.gameObject.GetComponent<Animator>();
         outerObsAnim = outerObsRotator.gameObject.GetComponent<Animator>();
-        // Randomizes only the arch rotator's Z angle, despite the variable name.
-        Vector3 outerObsAngle = archObsRotator.eulerAngles;
-        outerObsAngle.z = Random.Range(0f, 360f);
-        archObsRotator.eulerAngles = outerObsAngle;
+        // Randomizes only the arch rotator's Z angle.
+        Vector3 archObsAngle = archObsRotator.eulerAngles;
+        archObsAngle.z = Random.Range(0f, 360f);
+        archObsRotator.eulerAngles = archObsAngle;
 
         archObsSpeed = 1f;
         outerObsSpeed = 1f;
