@@ -42,15 +42,9 @@ public class AdsManager : MonoBehaviour
     /// </summary>
     public void ShowInterstitial()
     {
-        var destroy = false;
         if (interstitial.IsLoaded())
         {
             interstitial.Show();
-            destroy = true;
-        }
-
-        if (destroy)
-        {
             interstitial.OnAdClosed += (sender, args) => interstitial.Destroy();
         }
     }
