@@ -32,20 +32,20 @@ public class AdsManager : MonoBehaviour
     private void RequestInterstitial(string _interstitialID)
     {
         interstitial = new InterstitialAd(_interstitialID);
+        // Destroyed once the user closes it, so a later call finds a destroyed ad.
+        interstitial.OnAdClosed += (sender, args) => interstitial.Destroy();
         AdRequest request = new AdRequest.Builder().Build();
         interstitial.LoadAd(request);
     }
 
     /// <summary>
-    /// Shows the interstitial only if it has finished loading, then destroys it once it is closed, so a
-    /// later call finds a destroyed ad.
+    /// Shows the interstitial only if it has finished loading.
     /// </summary>
     public void ShowInterstitial()
     {
         if (interstitial.IsLoaded())
         {
             interstitial.Show();
-            interstitial.OnAdClosed += (sender, args) => interstitial.Destroy();
         }
     }
 }
